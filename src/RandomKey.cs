@@ -144,7 +144,7 @@ namespace RandomKey
             result |= IntToEnum( NextRandom(1, 2), Directions.Right );
             result |= IntToEnum( NextRandom(4, 8), Directions.Down );
             result |= IntToEnum( NextRandom(16, 64), Directions.Horizontal );
-            result |= (NextRandom(0, 1) == 1 ? 0 : Directions.Horizontal);
+            result |= (NextRandom(0, 1) == 1 ? 0 : Directions.RowIncrement);
             Direction = result;
             return result;
         }
@@ -237,14 +237,13 @@ namespace RandomKey
                 strBuilder.Append(m_markers[curMarker][curPos]);
                 // The column and row are stepped separately, so a diagonal walk moves both at
                 // once.
-                curPos = curPos == maxCol ? minCol : curPos + dirCol;
-                curMarker = curMarker == maxRow ? minRow : curMarker + dirRow;
+                curPos = dirCol != 0 && curPos == maxCol ? minCol : curPos + dirCol;
+                curMarker = dirRow != 0 && curMarker == maxRow ? minRow : curMarker + dirRow;
                 // With RowIncrement, a horizontal walk drops one row each time the column wraps
                 // back to the start edge.
                 if (useRowIncrement && curPos == minCol)
                 {
-                    curMarker++;
-                    curMarker = curMarker == maxRow ? minRow : curMarker;
+                    curMarker = curMarker == maxRow ? minRow : curMarker + 1;
                 }
             }
             Key = strBuilder.ToString();
