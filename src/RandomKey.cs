@@ -102,8 +102,8 @@ namespace RandomKey
         {
             // NextRandom excludes its upper bound, so the defaults give a length of 8 to 15.
             ActualKeyLength = NextRandom(KeyMinLength, KeyMaxLength);
-            ArrayIndex = NextRandom(0, m_markers.Length - 1);
-            MarkerIndex = NextRandom(0, m_markers[0].Length - 1);
+            ArrayIndex = NextRandom(0, m_markers.Length);
+            MarkerIndex = NextRandom(0, m_markers[0].Length);
             ConstructKey();
         }
 
@@ -141,10 +141,10 @@ namespace RandomKey
         private Directions GetRandomDirection()
         {
             Directions result = Directions.None;
-            result |= IntToEnum( NextRandom(1, 2), Directions.Right );
+            result |= IntToEnum( NextRandom(1, 3), Directions.Right );
             result |= IntToEnum( NextRandom(4, 8), Directions.Down );
-            result |= IntToEnum( NextRandom(16, 64), Directions.Horizontal );
-            result |= (NextRandom(0, 1) == 1 ? 0 : Directions.RowIncrement);
+            result |= IntToEnum( NextRandom(16, 65), Directions.Horizontal );
+            result |= (NextRandom(0, 2) == 1 ? 0 : Directions.RowIncrement);
             Direction = result;
             return result;
         }

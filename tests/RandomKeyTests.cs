@@ -34,10 +34,14 @@ namespace RandomKey.Tests
         [Fact]
         public void DefaultKeys_AllBuildAndRebuildFromTheirDescriptors()
         {
-            for (int i = 0; i < 300; i++)
+            bool diagonal = false;
+            bool noRowIncrement = false;
+            for (int i = 0; i < 2000; i++)
             {
                 RandomKey key = new RandomKey();
                 Assert.True(key.ReasonableDirection(), key.Direction.ToString());
+                diagonal |= key.Direction.HasFlag(Directions.Diagonal);
+                noRowIncrement |= !key.Direction.HasFlag(Directions.RowIncrement);
                 key.BuildKey();
                 Assert.InRange(key.Key.Length, 8, 15);
 
@@ -45,6 +49,8 @@ namespace RandomKey.Tests
                 rebuilt.BuildKey(key.GetKeyDescriptor());
                 Assert.Equal(key.Key, rebuilt.Key);
             }
+            Assert.True(diagonal);
+            Assert.True(noRowIncrement);
         }
 
         [Theory]
