@@ -68,12 +68,12 @@ namespace RandomKey
             GetRandomDirection();
         }
 
-        public RandomKey( int actualLength, int discriptorLength )
+        public RandomKey( int actualLength, int descriptorLength )
         {
             KeyMinLength = actualLength;
             KeyMaxLength = actualLength;
             ActualKeyLength = actualLength;
-            StaticDescriptorLength = discriptorLength;
+            StaticDescriptorLength = descriptorLength;
             GetRandomDirection();
         }
 
