@@ -88,14 +88,12 @@ namespace RandomKey
         #region Methods
         public T IntToEnum<T>( int value, T defaultValue )
         {
-            T result = (Enum.IsDefined(typeof(T), value) ? (T)(object)value : defaultValue);
-            return result;
+            return Enum.IsDefined(typeof(T), value) ? (T)(object)value : defaultValue;
         }
 
         public T StringToEnum<T>( string value, T defaultValue )
         {
-            T result = (Enum.IsDefined(typeof(T), value) ? (T)Enum.Parse(typeof(T), value, true) : defaultValue);
-            return result;
+            return Enum.IsDefined(typeof(T), value) ? (T)Enum.Parse(typeof(T), value, true) : defaultValue;
         }
 
         public void BuildKey()
@@ -251,11 +249,9 @@ namespace RandomKey
 
         private bool HasDirection( Directions direction )
         {
-            bool result = false;
             // This is true only when every bit of the argument is set, so combined flags can be
             // tested in one call.
-            result = (Direction & direction) == direction;
-            return result;
+            return (Direction & direction) == direction;
         }
 
         public string GetKeyDescriptor()
